@@ -118,7 +118,7 @@ namespace Microsoft.SPOT
     {
         internal static readonly Drawing.StringFormat Format = MeasuringFormat();
         private static readonly Drawing.Graphics Measurer = Drawing.Graphics.FromImage(new Drawing.Bitmap(1, 1));
-        internal readonly Drawing.Font Face = new Drawing.Font(Drawing.FontFamily.GenericSansSerif, 12, Drawing.GraphicsUnit.Pixel);
+        internal readonly Drawing.Font Face = new Drawing.Font(Drawing.FontFamily.GenericSansSerif, 9, Drawing.GraphicsUnit.Pixel);
 
         private static Drawing.StringFormat MeasuringFormat()
         {

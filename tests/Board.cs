@@ -81,7 +81,11 @@ internal sealed class Board : IDisposable
         }
         App = (Program)SpotApplication.Current;
         _lcd = App.Lcd;
-        OnScreen(delegate { });
+        // Touches find their element once the screen is laid out.
+        while (OnScreen(() => App.mainWindow.HitTest(0, 0) == null))
+        {
+            Thread.Sleep(10);
+        }
     }
 
     /// <summary>
@@ -105,6 +109,23 @@ internal sealed class Board : IDisposable
             Microsoft.SPOT.Touch.Touch.Up(x, y);
         });
         OnScreen(delegate { });
+    }
+
+    public void Drag(int x0, int y0, int x1, int y1)
+    {
+        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Down(x0, y0); });
+        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Move(x1, y1); });
+        Tap(x1, y1);
+    }
+
+    public static void Until(Func<bool> shown, int seconds)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!shown() && DateTime.Now < end)
+        {
+            Thread.Sleep(50);
+        }
+        Assert.True(shown());
     }
 
     public List<UIElement> Shown()
