@@ -724,11 +724,11 @@ namespace PhotoFrameSampleAppli
             {
                 // A tap above the slider scrolls one row up, a tap below it scrolls one row down,
                 // and a tap on it starts a drag.
-                if (y < _verticalSliderY)
+                if (y < _verticalSliderY + _columnHeaderHeight)
                 {
                     ScrollVertical(-_itemHeight);
                 }
-                else if (y > _verticalSliderY + _verticalSliderHeight)
+                else if (y > _verticalSliderY + _columnHeaderHeight + _verticalSliderHeight)
                 {
                     ScrollVertical(_itemHeight);
                 }
@@ -856,9 +856,10 @@ namespace PhotoFrameSampleAppli
                             if (fs.Length > FILESIZE)
                             {
                                 myBmp.DrawText(File_path, Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2 - 10);
-                                myBmp.DrawText("File size is too big to display.", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenWidth / 2);
+                                myBmp.DrawText("File size is too big to display.", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenHeight / 2);
                                 fs.Close();
                                 fs.Dispose();
+                                ShowWithBackButton(new Image(myBmp));
                                 return;
                             }
 
@@ -875,14 +876,7 @@ namespace PhotoFrameSampleAppli
                                 myBmp.Clear();
                                 bmp = new Bitmap(buff, Bitmap.BitmapImageType.Jpeg);
                                 view_image = new Image(bmp);
-                                myApplication.panel.Children.Clear();
-                                myApplication.panel.Children.Add(view_image);
-                                Back_Button = new Button("Back to view files", Resources.GetFont(Resources.FontResources.small), SystemMetrics.ScreenWidth, 30);
-                                Back_Button.HorizontalAlignment = HorizontalAlignment.Left;
-                                Back_Button.VerticalAlignment = VerticalAlignment.Bottom;
-                                Back_Button.Click += Back_button_Click;
-                                myApplication.panel.Children.Add(Back_Button);
-
+                                ShowWithBackButton(view_image);
                             }
                             else if (extension.CompareTo("txt") == 0)
                             {
@@ -904,13 +898,7 @@ namespace PhotoFrameSampleAppli
                                 textViewer.VScrollWidth = 10;
                                 textViewer.HorizontalAlignment = HorizontalAlignment.Left;
                                 textViewer.VerticalAlignment = VerticalAlignment.Top;
-                                myApplication.panel.Children.Clear();
-                                myApplication.panel.Children.Add(textViewer);
-                                Back_Button = new Button("Back to view files", Resources.GetFont(Resources.FontResources.small), SystemMetrics.ScreenWidth, 30);
-                                Back_Button.HorizontalAlignment = HorizontalAlignment.Left;
-                                Back_Button.VerticalAlignment = VerticalAlignment.Bottom;
-                                Back_Button.Click += Back_button_Click;
-                                myApplication.panel.Children.Add(Back_Button);
+                                ShowWithBackButton(textViewer);
                             }
 
                         }
@@ -918,6 +906,17 @@ namespace PhotoFrameSampleAppli
                     }
                 }
             }
+            private void ShowWithBackButton(UIElement view)
+            {
+                myApplication.panel.Children.Clear();
+                myApplication.panel.Children.Add(view);
+                Back_Button = new Button("Back to view files", Resources.GetFont(Resources.FontResources.small), SystemMetrics.ScreenWidth, 30);
+                Back_Button.HorizontalAlignment = HorizontalAlignment.Left;
+                Back_Button.VerticalAlignment = VerticalAlignment.Bottom;
+                Back_Button.Click += Back_button_Click;
+                myApplication.panel.Children.Add(Back_Button);
+            }
+
             private void Back_button_Click(object sender, EventArgs e)
             {
                 myApplication.panel.Children.Clear();
