@@ -111,11 +111,15 @@ internal sealed class Board : IDisposable
         OnScreen(delegate { });
     }
 
-    public void Drag(int x0, int y0, int x1, int y1)
+    public void Drag(int x, int y, params int[] to)
     {
-        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Down(x0, y0); });
-        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Move(x1, y1); });
-        Tap(x1, y1);
+        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Down(x, y); });
+        for (int i = 0; i < to.Length; i += 2)
+        {
+            OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Move(to[i], to[i + 1]); });
+        }
+        OnScreen(delegate { Microsoft.SPOT.Touch.Touch.Up(to[to.Length - 2], to[to.Length - 1]); });
+        OnScreen(delegate { });
     }
 
     public static void Until(Func<bool> shown, int seconds)
