@@ -152,6 +152,19 @@ internal sealed class Board : IDisposable
         return Shown().OfType<Text>().Single().TextContent;
     }
 
+    public Drawing.Bitmap Screen()
+    {
+        return OnScreen(() => (Drawing.Bitmap)_lcd.Frame.Clone());
+    }
+
+    /// <summary>
+    /// The top of the picture is the expected bitmap, pixel for pixel.
+    /// </summary>
+    public static void Same(Microsoft.SPOT.Bitmap expected, Drawing.Bitmap picture, string what)
+    {
+        Assert.True(Enumerable.Range(0, expected.Width * expected.Height).All(p => expected.Pixels.GetPixel(p % expected.Width, p / expected.Width) == picture.GetPixel(p % expected.Width, p / expected.Width)), what);
+    }
+
     public Drawing.Color Pixel(int x, int y)
     {
         return OnScreen(() => _lcd.Frame.GetPixel(x, y));

@@ -132,7 +132,7 @@ public class BrowserTest
             Bitmap expected = new Bitmap(480, 242);
             expected.DrawText(_folder + "/big.jpg", new Font(), Colors.Green, 20, 272 / 2 - 10);
             expected.DrawText("File size is too big to display.", new Font(), Colors.Red, 20, 272 / 2);
-            Assert.True(Enumerable.Range(0, 480 * 242).All(p => expected.Pixels.GetPixel(p % 480, p / 480) == board.Pixel(p % 480, p / 480)));
+            Board.Same(expected, board.Screen(), _folder + "/big.jpg");
             Assert.Equal(new[] { "Back to view files" }, board.Captions());
         }
     }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using System.Threading;
 using Microsoft.SPOT;
 using Microsoft.SPOT.Presentation.Media;
@@ -51,7 +50,7 @@ public class PhotoViewTest
     {
         using (Board board = new Board())
         {
-            string[] files = Photos(board, Drawing.Color.Red, Drawing.Color.Blue);
+            Photos(board, Drawing.Color.Red, Drawing.Color.Blue);
             board.Start();
 
             board.Tap(UpdateX, BottomY);
@@ -128,7 +127,7 @@ public class PhotoViewTest
                     Shows(board, files[i]);
                     continue;
                 }
-                Assert.True(Enumerable.Range(0, 480 * 212).All(p => expected.Pixels.GetPixel(p % 480, p / 480) == board.App.myBitmap.Pixels.GetPixel(p % 480, p / 480)), files[i]);
+                Board.Same(expected, board.App.myBitmap.Pixels, files[i]);
             }
         }
     }
