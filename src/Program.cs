@@ -592,7 +592,8 @@ namespace PhotoFrameSampleAppli
                         {
                             // Nulling the text makes ShowElementsPanel take its photo branch,
                             // which redraws the current photo and rebuilds the Update and View
-                            // Files buttons. Update_String keeps the current mode caption.
+                            // Files buttons, and Prev and Next in manual mode. Update_String keeps
+                            // the current mode caption.
                             myApplication.panel.Children.Clear();
                             myApplication.text.TextContent = null;
                             myApplication.ShowElementsPanel();
@@ -660,7 +661,7 @@ namespace PhotoFrameSampleAppli
                         }
                     }
                 }
-                catch (IOException exc)
+                catch (Exception exc)
                 {
                     Debug.Print(exc.ToString());
                 }
@@ -1494,6 +1495,13 @@ namespace PhotoFrameSampleAppli
                 Mode_Button.VerticalAlignment = VerticalAlignment.Bottom; ;
                 Mode_Button.Click += Mode_button_Click;
                 panel.Children.Add(Mode_Button);
+
+                // In manual mode the Prev and Next buttons come back with the photo view.
+                if (!bAutoUpdateMode)
+                {
+                    panel.Children.Add(Prev_Button);
+                    panel.Children.Add(Next_Button);
+                }
             }
         }
     }

@@ -100,6 +100,7 @@ public class BrowserTest
         using (Board board = Browse(new Board()))
         {
             File.WriteAllText(_folder + "/notes.txt", "first line\r\nsecond line");
+            File.WriteAllText(_folder + "/bad.jpg", "not a photo");
             Open(board, "[/S]");
             Open(board, "[" + _folder + "]");
 
@@ -107,6 +108,8 @@ public class BrowserTest
             Assert.Equal(new[] { "Back to view files" }, board.Captions());
             Board.Near(Drawing.Color.Red, board.Pixel(100, 100));
             board.Tap(240, BackY);
+            Assert.Contains(board.App.lv, board.Shown());
+            Open(board, _folder + "/bad.jpg");
             Assert.Contains(board.App.lv, board.Shown());
 
             board.Tap(100, RowY(board, _folder + "/notes.txt"));
@@ -138,7 +141,7 @@ public class BrowserTest
     }
 
     [Fact]
-    public void BackToAutoViewShowsTheCurrentPhotoWithItsNameAndButtons()
+    public void BackToAutoViewShowsTheCurrentPhotoWithItsNameAndTheButtonsOfItsMode()
     {
         using (Board board = Browse(new Board()))
         {
@@ -146,6 +149,11 @@ public class BrowserTest
             Assert.Equal(_folder + "/a.jpg", board.Message());
             Assert.Equal(new[] { "Auto Update", "View Files" }, board.Captions());
             Board.Near(Drawing.Color.Red, board.Pixel(240, 136));
+
+            board.Tap(120, 257);
+            board.Tap(360, 257);
+            board.Tap(BackToAutoViewX, BarY);
+            Assert.Equal(new[] { "Manual Update", "View Files", "Prev Image", "Next Image" }, board.Captions());
         }
     }
 
