@@ -856,6 +856,7 @@ namespace PhotoFrameSampleAppli
 
                             if (fs.Length > FILESIZE)
                             {
+                                myBmp.Clear();
                                 myBmp.DrawText(File_path, Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2 - 10);
                                 myBmp.DrawText("File size is too big to display.", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenHeight / 2);
                                 fs.Close();

@@ -128,15 +128,21 @@ public class BrowserTest
         using (Board board = Browse(new Board()))
         {
             File.WriteAllBytes(_folder + "/big.jpg", new byte[150001]);
+            File.WriteAllBytes(_folder + "/bigger.jpg", new byte[150001]);
             Open(board, "[/S]");
             Open(board, "[" + _folder + "]");
-            Open(board, _folder + "/big.jpg");
 
-            Bitmap expected = new Bitmap(480, 242);
-            expected.DrawText(_folder + "/big.jpg", new Font(), Colors.Green, 20, 272 / 2 - 10);
-            expected.DrawText("File size is too big to display.", new Font(), Colors.Red, 20, 272 / 2);
-            Board.Same(expected, board.Screen(), _folder + "/big.jpg");
-            Assert.Equal(new[] { "Back to view files" }, board.Captions());
+            // The second file's message stands alone, not on the first's.
+            foreach (string big in new[] { _folder + "/big.jpg", _folder + "/bigger.jpg" })
+            {
+                Open(board, big);
+                Bitmap expected = new Bitmap(480, 242);
+                expected.DrawText(big, new Font(), Colors.Green, 20, 272 / 2 - 10);
+                expected.DrawText("File size is too big to display.", new Font(), Colors.Red, 20, 272 / 2);
+                Board.Same(expected, board.Screen(), big);
+                Assert.Equal(new[] { "Back to view files" }, board.Captions());
+                board.Tap(240, BackY);
+            }
         }
     }
 
