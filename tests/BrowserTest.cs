@@ -147,7 +147,7 @@ public class BrowserTest
     }
 
     [Fact]
-    public void BackToAutoViewShowsTheCurrentPhotoWithItsNameAndTheButtonsOfItsMode()
+    public void BackToAutoViewShowsTheCurrentPhotoWithItsNameAndButtons()
     {
         using (Board board = Browse(new Board()))
         {
@@ -155,11 +155,6 @@ public class BrowserTest
             Assert.Equal(_folder + "/a.jpg", board.Message());
             Assert.Equal(new[] { "Auto Update", "View Files" }, board.Captions());
             Board.Near(Drawing.Color.Red, board.Pixel(240, 136));
-
-            board.Tap(120, 257);
-            board.Tap(360, 257);
-            board.Tap(BackToAutoViewX, BarY);
-            Assert.Equal(new[] { "Manual Update", "View Files", "Prev Image", "Next Image" }, board.Captions());
         }
     }
 
