@@ -185,28 +185,26 @@ namespace PhotoFrameSampleAppli
             {
                 base.OnRender(dc);
 
-                SolidColorBrush vvLightBrush = new SolidColorBrush(ColorUtility.ColorFromRGB(224, 224, 224));
-                SolidColorBrush vvDarkBrush = new SolidColorBrush(ColorUtility.ColorFromRGB(64, 64, 64));
-                Pen vvPen = new Pen(ColorUtility.ColorFromRGB(64, 64, 64));
+                SolidColorBrush lightBrush = new SolidColorBrush(ColorUtility.ColorFromRGB(224, 224, 224));
+                SolidColorBrush darkBrush = new SolidColorBrush(ColorUtility.ColorFromRGB(64, 64, 64));
+                Pen borderPen = new Pen(ColorUtility.ColorFromRGB(64, 64, 64));
 
-                int x = _viewer.HorizontalOffset;
-
-                dc.DrawRectangle(vvLightBrush, vvPen, 0, Height - _hScrollHeight,
+                dc.DrawRectangle(lightBrush, borderPen, 0, Height - _hScrollHeight,
                                  _hScrollWidth, _hScrollHeight);
 
                 // Both thumbs have a fixed size: the horizontal one is _vScrollWidth wide and the
                 // vertical one is _hScrollHeight tall. Only their position follows the scroll
                 // offset through the ratios.
-                dc.DrawRectangle(vvDarkBrush, vvPen,
+                dc.DrawRectangle(darkBrush, borderPen,
                                  (int)(_viewer.HorizontalOffset * _hScrollRatio), Height - _hScrollHeight,
                                  _vScrollWidth, _hScrollHeight);
 
                 int y = (int)(_viewer.VerticalOffset * _vScrollRatio);
 
-                dc.DrawRectangle(vvLightBrush, vvPen, Width - _vScrollWidth, 0,
+                dc.DrawRectangle(lightBrush, borderPen, Width - _vScrollWidth, 0,
                                  _vScrollWidth, _vScrollHeight);
 
-                dc.DrawRectangle(vvDarkBrush, vvPen, Width - _vScrollWidth, y,
+                dc.DrawRectangle(darkBrush, borderPen, Width - _vScrollWidth, y,
                                  _vScrollWidth, _hScrollHeight);
             }
 
