@@ -429,14 +429,13 @@ namespace PhotoFrameSampleAppli
 
             protected virtual void RenderItems(DrawingContext dc, int x, int y, int headerHeight, int itemHeight)
             {
-                Brush[] vv = { _emptyBrush, _lightCyanBrush, _grayBrush };
-                Pen[] vp = { _emptyPen, _cyanPen };
+                Brush[] brushes = { _emptyBrush, _lightCyanBrush, _grayBrush };
+                Pen[] pens = { _emptyPen, _cyanPen };
 
-                // Rows scrolled above the header are skipped but still advance vy and the stripe
-                // counter, so the stripe colours stay tied to the item index.
+                // Rows scrolled above the header are skipped but still advance vy, and the stripe
+                // colours are tied to the item index.
                 int vx = x + 6 - _sx;
                 int vy = y + headerHeight + 2 - _sy;
-                int vp0 = 0;
 
                 for (int i = 0; i < Items.Count; i++)
                 {
@@ -446,22 +445,21 @@ namespace PhotoFrameSampleAppli
                         {
                             // The selected row is gray. Other rows alternate white and light cyan
                             // on the parity of the item index.
-                            dc.DrawRectangle(vv[2], vp[vp0 & 1], x + 2, vy, _width - 4, _itemHeight);
+                            dc.DrawRectangle(brushes[2], pens[i & 1], x + 2, vy, _width - 4, _itemHeight);
                         }
                         else
                         {
-                            dc.DrawRectangle(vv[vp0 & 1], vp[vp0 & 1], x + 2, vy, _width - 4, _itemHeight);
+                            dc.DrawRectangle(brushes[i & 1], pens[i & 1], x + 2, vy, _width - 4, _itemHeight);
                         }
 
                         vx = 4 - _sx;
 
-                        var n = 0;		//Column
                         var w = 0;
                         for (int k = 0; k < ((ListViewItem)Items[i]).SubItems.Count; k++)
                         {
                             // This indexes Columns by sub-item position, so an item must not have
                             // more sub-items than there are columns (three here).
-                            w = vx + ((ListViewColumn)Columns[n]).Width;
+                            w = vx + ((ListViewColumn)Columns[k]).Width;
 
                             // The text is skipped when its whole column is scrolled off to the
                             // left.
@@ -471,7 +469,6 @@ namespace PhotoFrameSampleAppli
                             }
 
                             vx = w;
-                            n++;
 
                             if (vx > _width)
                             {
@@ -483,7 +480,6 @@ namespace PhotoFrameSampleAppli
                     }
 
                     vy += itemHeight;
-                    vp0++;
                     // Drawing stops at the first row below the list, so the cost does not grow
                     // with the number of items.
                     if (vy > _height)
