@@ -403,12 +403,12 @@ namespace PhotoFrameSampleAppli
                 int x1 = _width / 2;
 
                 dc.DrawRectangle(_cyanBrush, _darkCyanPen, x, y, x1, 40);
-                string Back_String = "View File";
-                dc.DrawText(ref Back_String, _font, Colors.Black, x, y + 15, x1, 16, TextAlignment.Center, TextTrimming.CharacterEllipsis);
+                string view_file = "View File";
+                dc.DrawText(ref view_file, _font, Colors.Black, x, y + 15, x1, 16, TextAlignment.Center, TextTrimming.CharacterEllipsis);
 
                 dc.DrawRectangle(_cyanBrush, _darkCyanPen, x + x1, y, x1, 40);
-                string view_files = "Back To Auto View";
-                dc.DrawText(ref view_files, _font, Colors.Black, x + x1, y + 15, x1, 16, TextAlignment.Center, TextTrimming.CharacterEllipsis);
+                string back_to_auto_view = "Back To Auto View";
+                dc.DrawText(ref back_to_auto_view, _font, Colors.Black, x + x1, y + 15, x1, 16, TextAlignment.Center, TextTrimming.CharacterEllipsis);
             }
 
             protected virtual void RenderColumns(DrawingContext dc, int x, int y, int headerHeight)
