@@ -1141,13 +1141,12 @@ namespace PhotoFrameSampleAppli
         private void ChangeBitMap()
         {
             myBitmap.Clear();
-            int file_number = File_number;
-            FileStream fs = File.Open(file_names[file_number], FileMode.Open);
+            FileStream fs = File.Open(file_names[File_number], FileMode.Open);
             // Files over FILESIZE are never read, so the buffer can never overflow. Only their
             // name and a message are drawn.
             if (fs.Length > FILESIZE)
             {
-                myBitmap.DrawText(file_names[file_number], Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2);
+                myBitmap.DrawText(file_names[File_number], Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2);
                 myBitmap.DrawText("File size is too big to display.(until 150KB)", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenHeight / 2 - 10);
                 fs.Close();
                 fs.Dispose();
@@ -1184,12 +1183,12 @@ namespace PhotoFrameSampleAppli
 
                     myBitmap.DrawLine(Colors.Black, 1, 0, 0, 640, 0);
                     
-                    text.TextContent = file_names[file_number];
+                    text.TextContent = file_names[File_number];
                     text.ForeColor = Colors.Blue;
                 }
                 catch
                 {
-                    myBitmap.DrawText(file_names[file_number], Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2);
+                    myBitmap.DrawText(file_names[File_number], Resources.GetFont(Resources.FontResources.small), Colors.Green, 20, SystemMetrics.ScreenHeight / 2);
                     myBitmap.DrawText("Jpeg size is too big to display.(until 640x480), recommended size is 480x360", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenHeight / 2 - 20);
                     myBitmap.DrawText("or illegal file format.", Resources.GetFont(Resources.FontResources.small), Colors.Red, 20, SystemMetrics.ScreenHeight / 2 - 10);
                 }
