@@ -16,7 +16,6 @@ using Panel = Microsoft.SPOT.Presentation.Controls.Panel;
 using Text = Microsoft.SPOT.Presentation.Controls.Text;
 using EventHandler = Microsoft.SPOT.EventHandler;
 using EventArgs = Microsoft.SPOT.EventArgs;
-using ListView = PhotoFrameSampleAppli.Program.ListView;
 
 
 namespace PhotoFrameSampleAppli
@@ -238,7 +237,7 @@ namespace PhotoFrameSampleAppli
 
         public class ListViewItem
         {
-            public System.Collections.ArrayList SubItems = new System.Collections.ArrayList();
+            public ArrayList SubItems = new ArrayList();
 
             public void AddSubItem(string itemText)
             {
@@ -1478,7 +1477,7 @@ namespace PhotoFrameSampleAppli
                 // Create Update Button
                 Update_Button = new Button(Update_String, Resources.GetFont(Resources.FontResources.small), SystemMetrics.ScreenWidth/2, 30);
                 Update_Button.HorizontalAlignment = HorizontalAlignment.Left;
-                Update_Button.VerticalAlignment = VerticalAlignment.Bottom; ;
+                Update_Button.VerticalAlignment = VerticalAlignment.Bottom;
                 Update_Button.Click += Update_button_Click;
                 panel.Children.Add(Update_Button);
 
@@ -1486,7 +1485,7 @@ namespace PhotoFrameSampleAppli
 
                 Mode_Button = new Button("View Files", Resources.GetFont(Resources.FontResources.small), SystemMetrics.ScreenWidth / 2, 30);
                 Mode_Button.HorizontalAlignment = HorizontalAlignment.Right;
-                Mode_Button.VerticalAlignment = VerticalAlignment.Bottom; ;
+                Mode_Button.VerticalAlignment = VerticalAlignment.Bottom;
                 Mode_Button.Click += Mode_button_Click;
                 panel.Children.Add(Mode_Button);
 
