@@ -440,7 +440,7 @@ namespace PhotoFrameSampleAppli
                 {
                     if (vy >= _columnHeaderHeight)
                     {
-                        if (((ListViewItem)Items[i]) == _selectedItem)
+                        if (Items[i] == _selectedItem)
                         {
                             // The selected row is gray. Other rows alternate white and light cyan
                             // on the parity of the item index.
@@ -612,7 +612,7 @@ namespace PhotoFrameSampleAppli
                             {
                                 // The first tap only selects a row; a second tap on the same row
                                 // opens it.
-                                if (_selectedItem == ((ListViewItem)Items[item]))	//Load file
+                                if (_selectedItem == Items[item])	//Load file
                                 {
                                     if (_selectedItem.SubItems.Count > 0)
                                     {
@@ -992,8 +992,6 @@ namespace PhotoFrameSampleAppli
 
             public override void OnRender(DrawingContext dc)
             {
-                int dx, dy;
-
                 SolidColorBrush back;
                 Pen border;
                 Color fore;
@@ -1016,8 +1014,6 @@ namespace PhotoFrameSampleAppli
                     nw = _lightShade;
                     se = _darkShade;
                 }
-
-                this.GetLayoutOffset(out dx, out dy);
 
                 dc.DrawRectangle(back, border, 1, 1, _width - 1, _height - 1);
 
